@@ -263,6 +263,14 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit{
 				throw(ex);
 			}
 		}//end Constructor ("psuedo-assembler")
+
+		/// <summary>
+		/// Defines a constructor that wraps an exception without handling it; the caller decides when to Handle.
+		/// </summary>
+		public VaultException(Exception oe, string currentUser, string currentAction)
+			: this(oe, currentUser, currentAction, false, false)
+		{
+		}//end Constructor (oe, user, action)
 		#endregion
 		#region Private Methods
 
@@ -606,6 +614,14 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit{
 				throw(ex);
 			}
 		}//end Handle
+
+		/// <summary>
+		/// Handles the exception with the user taken from the HttpContext.
+		/// </summary>
+		public bool Handle(Exception oe)
+		{
+			return(Handle(oe, ""));
+		}//end Handle (oe)
 
 		#endregion
 	}//end VaultException

@@ -4,7 +4,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 	using System.Collections;
 	using System.Collections.Generic;
 
-	using Obvifen.PRIVAVEX.DataAccess.SqlAccessor;
+	using static Obvifen.PRIVAVEX.DataAccess.SqlAccessor;
 
 	/// <summary>
 	/// Tracks which single-bit filter options are set and their values, as a bit sum in 'filter'
