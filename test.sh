@@ -1,11 +1,9 @@
 #!/usr/bin/env bash
-# Installs what this machine lacks, builds the toolkit and runs its tests under Mono.
+# Installs what this machine lacks, starts PostgreSQL and the SQL Server stand-in, builds the
+# toolkit and runs its tests under Mono; stops what it started when the tests end.
 set -euo pipefail
 cd "$(dirname "$0")"
-
-if ! command -v mono >/dev/null; then
-	apt-get update -qq
-	DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete >/dev/null
-fi
+source db/services.sh
+vault_psql -f tests/TestData.sql
 
 dotnet test tests
