@@ -61,6 +61,10 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 		/// <summary>Constructor for the AppConfig</summary>
 		private AppConfig()
 		{  	
+			lock (lockObject)
+			{
+				instanceCount++;
+			}
 		}
 
 		#endregion

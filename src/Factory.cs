@@ -14,6 +14,9 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 		}
 		#endregion
 
+		/// <summary>The factory last set; null until one is set or after a reset to default.</summary>
+		private static Factory currentFactory = null;
+
 		#region Static Methods
 
 		/// <summary>
@@ -23,8 +26,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 		/// <returns>The factory that was used to retrieve the current object.</returns> 
 		public static Factory GetCurrentFactory()
 		{
-			// Always returns null; no current factory is kept.
-			return null;
+			return currentFactory;
 		}
 
 		/// <summary>
@@ -36,6 +38,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 		///	object that was parsed with it.</param>
 		public void SetCurrentFactory(Factory factory)
 		{
+			currentFactory = factory;
 		}
 
 		/// <summary>
@@ -45,7 +48,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 		{
 			get
 			{
-				return null;
+				return currentFactory;
 			}
 		}
 
@@ -54,6 +57,8 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 		/// </summary>
 		public static void SetCurrentFactoryToDefault()
 		{
+			// The toolkit has no default factory, so none is kept.
+			currentFactory = null;
 		}
 
 		#endregion

@@ -241,14 +241,11 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 					LoadRestrictedWordsList();
 				}
 				
+				methodName =  "Assigning the inputString value to a temporary variable.";
+				tempInputString = inputString;
+
 				if (Count > 0)
 				{
-					methodName =  "Assigning the inputString value to a temporary variable.";
-					
-					// Left null when the list is empty, so the comparison after the loop then sees
-					// a null.
-					tempInputString = inputString;
-
 					methodName =  "Iterating through the collection.";
 					
 					foreach (string sWord in List)

@@ -790,10 +790,9 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 		
 					//execute SP
 					PROC_STEP = "Creating ProgramInformation record: " + name;
-					// Unlike the overload without a transaction, this one uses RunSP and does not
-					// read the new ID back, so programInformationId stays 0. A second Save on this
-					// instance would insert again.
-					ado.RunSP(SP_SAVENEWNAME, ref spParams, ref conn, ref trans); 
+					// As in the overload without a transaction, the new key is read back so the
+					// next Save() on this instance becomes an update.
+					programInformationId = ado.RunSPReturnNumber(SP_SAVENEWNAME, PROGRAMINFORMATIONIDPARAM, ref spParams, ref conn, ref trans); 
 
 					//Set our successful message
 					this.messageNumber = 0; 

@@ -14,8 +14,8 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit{
 	/// </summary>
 	public abstract class VaultAssociationBase : iMessageReporter{
 		/// <summary>
-		/// Only ever added to, never cleared, so a second failed check or a second SaveNew on the
-		/// same instance calls Add with a key already present.
+		/// Cleared at the start of each Save, so the validators and success paths add their
+		/// placeholders without meeting keys from an earlier call.
 		/// </summary>
 		protected VaultHashtable messageParams;
 		/// <summary>
@@ -385,6 +385,10 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit{
 
 			try
 			{
+				//Reset error
+				messageCode = "";
+				messageParams.Clear();
+
 				//save existing
 				if (Loaded)
 				{
@@ -421,6 +425,10 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit{
 
 			try
 			{
+				//Reset error
+				messageCode = "";
+				messageParams.Clear();
+
 				// This accessor is never used here, because SaveExisting and SaveNew each build
 				// their own.
 				accessor = new SqlAccessor(connectionStringKey);
@@ -854,9 +862,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit{
 					messageNumber = Messages.Success;
 					messageText=string.Format("{0}/{1} Association record: {2} was created successfully.", FIRSTIDFIELD, SECONDIDFIELD, associationId.ToString());
 					messageCode="Toolkit.VaultAssociationBase.SaveNew.AssociationInsertSuccessful";
-					// These keys fill the placeholders in the localized success message. The same
-					// instance cannot run SaveNew twice, because the second Add of these keys
-					// would repeat them.
+					// These keys fill the placeholders in the localized success message.
 					messageParams.Add("#m#FirstIdField#m#", FIRSTIDFIELD);
 					messageParams.Add("#m#SecondIdField#m#",SECONDIDFIELD);
 					messageParams.Add("#m#AssociationId#m#",associationId);

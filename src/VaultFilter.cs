@@ -144,8 +144,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 			string action = "";
 			try
 			{
-				// This overload resets the message state first. The option-based overload does
-				// not, so its messageParams can still hold entries from earlier calls.
+				// Both overloads reset the message state first.
 				messageCode = "";
 				messageParams.Clear();
 				action = "Verifying combination is valid.";
@@ -179,6 +178,9 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 			string action = "";
 			try
 			{
+				messageCode = "";
+				messageParams.Clear();
+				messageNumber = 0;
 				//make sure this enumeration is defined
 				action = "Verifying combination is valid.";
 				// The match is exact: the current set of options must equal one registered
@@ -197,8 +199,8 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 				// value stops the call. The empty name returned below is the signal, and
 				// parameters may already hold entries added before the failure.
 				GetParameters(ref parameters, combination, true);
-				// messageNumber is only checked here, not reset before GetParameters, so a nonzero
-				// value from an earlier call also makes this return empty.
+				// messageNumber was reset above, so only a failure in GetParameters makes this
+				// return empty.
 				if (messageNumber != 0)
 				{
 					return "";

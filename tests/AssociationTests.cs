@@ -9,6 +9,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit.Tests
 	public class MemberGroup : VaultAssociationBase
 	{
 		public MemberGroup(int memberId, int groupId) { firstId = memberId; secondId = groupId; }
+		public int MemberId { set { firstId = value; } }
 		public int GroupId { get { return secondId; } set { secondId = value; } }
 		protected override string FIRSTIDFIELD { get { return "MemberID"; } }
 		protected override string SECONDIDFIELD { get { return "GroupID"; } }
@@ -98,6 +99,11 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit.Tests
 			Assert.Equal(100, link.MessageNumber);
 			Assert.Equal("Please assign a valid MemberID property.", link.MessageText);
 			Assert.False(link.Loaded);
+
+			link.MemberId = 103;
+			link.Save();
+			Assert.Equal("MemberID/GroupID Association record: " + link.AssociationId + " was created successfully.", link.MessageText);
+			link.Delete();
 
 			MemberGroupRole role = new MemberGroupRole(103, 1, 0);
 			role.Delete();

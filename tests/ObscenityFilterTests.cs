@@ -4,6 +4,12 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit.Tests
 {
 	public class ObscenityFilterTests
 	{
+		/// <summary>A filter whose word list stays empty.</summary>
+		private class EmptyFilter : ObscenityFilter
+		{
+			public override void LoadRestrictedWordsList() { }
+		}
+
 		[Fact]
 		public void CheckStringFindsListedWordsAsWholeWordsInAnyCase()
 		{
@@ -21,6 +27,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit.Tests
 			ObscenityFilter filter = new ObscenityFilter();
 			Assert.Equal("Oh <b>heck</b>, <b>darn</b> it", filter.CheckStringReturnHTML("Oh HECK, Darn it"));
 			Assert.Equal("", filter.CheckStringReturnHTML("all clean"));
+			Assert.Equal("", new EmptyFilter().CheckStringReturnHTML("Oh heck"));
 		}
 
 		[Fact]

@@ -85,6 +85,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit.Tests
 		[Fact]
 		public void SaveInTheCallersTransactionLastsOnlyWhenCommitted()
 		{
+			string name = "Test.Committed." + System.Guid.NewGuid().ToString("N").Substring(0, 8);
 			using (SqlConnection conn = Db.Open())
 			{
 				SqlConnection c = conn;
@@ -93,16 +94,20 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit.Tests
 				trans.Rollback();
 
 				trans = conn.BeginTransaction();
-				new ProgramInformation { Name = "Test.Committed", Value = "y", Scope = "PROGRAM" }.Save(ref c, ref trans);
+				ProgramInformation saved = new ProgramInformation { Name = name, Value = "y", Scope = "PROGRAM" };
+				saved.Save(ref c, ref trans);
 				trans.Commit();
+				Assert.True(saved.Loaded);
+				saved.Value = "z";
+				saved.Save();
 			}
 
 			ProgramInformation rolledBack = new ProgramInformation();
 			rolledBack.Load("Test.RolledBack");
 			Assert.Equal(1000, rolledBack.MessageNumber);
 			ProgramInformation committed = new ProgramInformation();
-			committed.Load("Test.Committed");
-			Assert.Equal("y", committed.Value);
+			committed.Load(name);
+			Assert.Equal("z", committed.Value);
 		}
 
 		[Fact]

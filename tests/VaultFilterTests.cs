@@ -102,6 +102,21 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit.Tests
 		}
 
 		[Fact]
+		public void EachLookupStartsWithoutTheLastOnesMessage()
+		{
+			VaultFilter filter = PersonFilter();
+			filter.Add(PersonFilterOptions.LastName, "Smith");
+			ArrayList parameters = new ArrayList();
+			filter.GetProcedureParameters("NoSuchProcedure", ref parameters);
+			Assert.Equal("GetPeopleByLastName", filter.GetProcedureParameters(ref parameters));
+
+			filter.Add(PersonFilterOptions.City, "Springfield");
+			filter.GetProcedureParameters(ref parameters);
+			Assert.Equal("", filter.GetProcedureParameters(ref parameters));
+			Assert.Equal("Current filter value combination '3' is not a valid.", filter.MessageText);
+		}
+
+		[Fact]
 		public void ProcedureByNameSendsMissingValuesAsNull()
 		{
 			VaultFilter filter = PersonFilter();
