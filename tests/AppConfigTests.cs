@@ -1,10 +1,43 @@
 using System;
+using System.IO;
+using Obvifen.PRIVAVEX.Vault.Toolkit.Example;
 using Xunit;
 
 namespace Obvifen.PRIVAVEX.Vault.Toolkit.Tests
 {
 	public class AppConfigTests
 	{
+		/// <summary>The example's web application, hosted in this process once for these tests.</summary>
+		private static readonly Lazy<ExampleHost> web = new Lazy<ExampleHost>(() =>
+			ExampleHost.Create(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../example")));
+
+		[Fact]
+		public void SegmentOverrideWinsOverTheProgramDefault()
+		{
+			Assert.Equal("Hello, Gold member", web.Value.Process("variable=Test.Greeting&segment=GOLD"));
+			Assert.Equal("Hello", web.Value.Process("variable=Test.Greeting&segment=SILVER"));
+			Assert.Equal("Hello", web.Value.Process("variable=Test.Greeting"));
+		}
+
+		[Fact]
+		public void UnknownVariableGivesMessage25AndItsText()
+		{
+			Assert.Equal("25 Test.Unknown is not a valid program variable.", web.Value.Process("variable=Test.Unknown&segment=GOLD"));
+		}
+
+		[Fact]
+		public void ListIsServedFromTheCacheForTheSameSegment()
+		{
+			Assert.Equal("first", web.Value.Process("variable=Test.Cached&segment=CACHED"));
+			ProgramInformation info = new ProgramInformation();
+			info.Load("Test.Cached");
+			info.Value = "second";
+			info.Save();
+
+			Assert.Equal("first", web.Value.Process("variable=Test.Cached&segment=CACHED"));
+			Assert.Equal("second", web.Value.Process("variable=Test.Cached&segment=UNCACHED"));
+		}
+
 		[Fact]
 		public void GetConfigElementReadsAppSettingsAndRefusesMissingKeys()
 		{

@@ -38,3 +38,10 @@ $$;
 CREATE FUNCTION GetErrors(ErrorMessage varchar) RETURNS SETOF ErrorLog LANGUAGE sql AS $$
 	SELECT * FROM ErrorLog e WHERE e.ErrorMessage LIKE $1 || '%' ORDER BY e.ErrorID;
 $$;
+
+-- Program variables for the AppConfig tests, under the host the hosted example answers for.
+INSERT INTO ProgramWebsite (Url, ProgramUrn) VALUES ('127001', 'urn:program:test');
+INSERT INTO ProgramInformation (Name, Value, Descr, Scope) VALUES
+	('Test.Greeting', 'Hello', NULL, 'PROGRAM'),
+	('Test.Greeting', 'Hello, Gold member', NULL, 'GOLD'),
+	('Test.Cached', 'first', NULL, 'PROGRAM');
