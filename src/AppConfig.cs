@@ -129,6 +129,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
         {
              string methodName = "";
              string key = GetCacheKey(segmentCode);
+             List<ProgramInformation> progInfo = null;
 
              try
              {
@@ -154,7 +155,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 
                  // While the marker string is still cached, the list has not been loaded; the
                  // marker object itself is then used as a lock for this one key.
-                 if (System.Web.HttpContext.Current.Cache[key].ToString() == "programInfo" + key)
+                 if (Convert.ToString(System.Web.HttpContext.Current.Cache[key]) == "programInfo" + key)
                  {
                      bool lockPI = false;
                      object cacheLock = null;
@@ -162,12 +163,12 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
                      {
                          // Keeps cacheLock so Exit releases the same object that was entered, even
                          // after Insert has replaced the cache entry.
-                         Monitor.Enter(cacheLock = System.Web.HttpContext.Current.Cache[key], ref lockPI);
+                         Monitor.Enter(cacheLock = System.Web.HttpContext.Current.Cache[key] ?? AppConfig.lockObject, ref lockPI);
                          // Checked again under the lock so only the first waiting request hits the
                          // database; later ones find the list already cached.
-                         if (System.Web.HttpContext.Current.Cache[key].ToString() == "programInfo" + key)
+                         if (Convert.ToString(System.Web.HttpContext.Current.Cache[key]) == "programInfo" + key)
                          {
-                             List<ProgramInformation> progInfo = LoadProgramInfoVariables(segmentCode);
+                             progInfo = LoadProgramInfoVariables(segmentCode);
 
                              // Absolute expiry with no sliding window; once it lapses the next
                              // request goes back through the marker path.
@@ -187,7 +188,9 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
                  throw new VaultException(ex, "", methodName, false, false);
              }
 
-             return (List<ProgramInformation>)System.Web.HttpContext.Current.Cache[key];
+             // The entry may have expired or been evicted since the checks above: the list this
+             // request loaded is returned, else the cached one, else it is loaded now.
+             return progInfo ?? (System.Web.HttpContext.Current.Cache[key] as List<ProgramInformation>) ?? LoadProgramInfoVariables(segmentCode);
         }
         
         /// <summary>

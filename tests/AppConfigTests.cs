@@ -39,6 +39,19 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit.Tests
 		}
 
 		[Fact]
+		public void ListThatExpiresAtOnceIsStillRead()
+		{
+			string example = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../example");
+			string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "refresh-rate-0");
+			Directory.CreateDirectory(Path.Combine(folder, "bin"));
+			foreach (string file in Directory.GetFiles(Path.Combine(example, "bin")))
+				File.Copy(file, Path.Combine(folder, "bin", Path.GetFileName(file)), true);
+			File.WriteAllText(Path.Combine(folder, "web.config"), File.ReadAllText(Path.Combine(example, "web.config")).Replace("value=\"10\"", "value=\"0\""));
+
+			Assert.Equal("Hello, Gold member", ExampleHost.Create(folder).Process("variable=Test.Greeting&segment=GOLD"));
+		}
+
+		[Fact]
 		public void GetConfigElementReadsAppSettingsAndRefusesMissingKeys()
 		{
 			AppConfig config = AppConfig.GetInstance();
