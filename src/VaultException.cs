@@ -37,6 +37,11 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit{
 		/// </summary>
 		private string exceptionDate;
 		private string connectionStringKey;
+		/// <summary>
+		/// The exception handed to Handle when this one was built without an inner exception; its
+		/// message, source and stack trace are the ones logged.
+		/// </summary>
+		private Exception handledException;
 
 		#endregion
 		#region Public Enumerations
@@ -390,6 +395,8 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit{
 			{	
 				accessor = new SqlAccessor(ConnectionStringKey);
 				parameters = new ArrayList();
+				Exception detail = (handledException != null) ? handledException : this;
+				Exception inner = (handledException != null) ? handledException : this.InnerException;
 
 				// Several values are longer than their declared sizes allow, for example message
 				// plus AdditionalInfo against 1000 and a stack trace against 2000. Whether the
@@ -397,27 +404,27 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit{
 				parameters.Clear();
                 parameters.Add(new SqlAccessor.Parameter("@ErrorDate", SqlAccessor.DataTypes.DateTime, SqlAccessor.ParamDirections.Input, this.exceptionDate, 2));
 				parameters.Add(new SqlAccessor.Parameter("@LogonUser", SqlAccessor.DataTypes.VarChar, SqlAccessor.ParamDirections.Input, this.logonUser, 24));
-				parameters.Add(new SqlAccessor.Parameter("@Source", SqlAccessor.DataTypes.VarChar, SqlAccessor.ParamDirections.Input, this.Source, 256));
+				parameters.Add(new SqlAccessor.Parameter("@Source", SqlAccessor.DataTypes.VarChar, SqlAccessor.ParamDirections.Input, detail.Source, 256));
 				parameters.Add(new SqlAccessor.Parameter("@CurrentTask", SqlAccessor.DataTypes.VarChar, SqlAccessor.ParamDirections.Input, this.action, 256));
 				parameters.Add(new SqlAccessor.Parameter("@ErrorNumber", SqlAccessor.DataTypes.Integer, SqlAccessor.ParamDirections.Input, this.number, 4));
 				//if else for message break up on custom error dlls
 				if(exceptionType == ExceptionTypes.MSSqlServer || exceptionType == ExceptionTypes.OLEDB || exceptionType == ExceptionTypes.Oracle)
-					parameters.Add(new SqlAccessor.Parameter("@ErrorMessage", SqlAccessor.DataTypes.VarChar, SqlAccessor.ParamDirections.Input, this.Message + " - " + this.AdditionalInfo, 1000));
+					parameters.Add(new SqlAccessor.Parameter("@ErrorMessage", SqlAccessor.DataTypes.VarChar, SqlAccessor.ParamDirections.Input, detail.Message + " - " + this.AdditionalInfo, 1000));
 				else
-					parameters.Add(new SqlAccessor.Parameter("@ErrorMessage", SqlAccessor.DataTypes.VarChar, SqlAccessor.ParamDirections.Input, this.Message, 1000));
+					parameters.Add(new SqlAccessor.Parameter("@ErrorMessage", SqlAccessor.DataTypes.VarChar, SqlAccessor.ParamDirections.Input, detail.Message, 1000));
 
 				//another if else on .net exception stuff
-				if(this.InnerException != null)
+				if(inner != null)
 				{
-					if(this.InnerException.TargetSite != null)
+					if(inner.TargetSite != null)
 					{
-						parameters.Add(new SqlAccessor.Parameter("@TargetSite", SqlAccessor.DataTypes.VarChar, SqlAccessor.ParamDirections.Input, this.InnerException.TargetSite.ToString(), 256));
+						parameters.Add(new SqlAccessor.Parameter("@TargetSite", SqlAccessor.DataTypes.VarChar, SqlAccessor.ParamDirections.Input, inner.TargetSite.ToString(), 256));
 					}
 					else
 					{
 						parameters.Add(new SqlAccessor.Parameter("@TargetSite", SqlAccessor.DataTypes.VarChar, SqlAccessor.ParamDirections.Input, DBNull.Value, 256));
 					}
-					parameters.Add(new SqlAccessor.Parameter("@StackTrace", SqlAccessor.DataTypes.VarChar, SqlAccessor.ParamDirections.Input, this.InnerException.StackTrace, 2000));
+					parameters.Add(new SqlAccessor.Parameter("@StackTrace", SqlAccessor.DataTypes.VarChar, SqlAccessor.ParamDirections.Input, inner.StackTrace, 2000));
 				}
 				else
 				{
@@ -601,6 +608,10 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit{
 				// each layer writes only one error row.
 				if(!ExceptionHandled)
 				{
+					if(this.InnerException == null && oe != this)
+					{
+						handledException = oe;
+					}
 					PopulateProperties(oe, logonUser, "", displayToClient);
 					return(HandleFromProperties());
 				}

@@ -23,6 +23,13 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit.Tests
 			Assert.Equal(ex.ExceptionID, rows[0]["ErrorID"]);
 			Assert.Equal("tester", rows[0]["LogonUser"]);
 			Assert.Equal("testing", rows[0]["CurrentTask"]);
+
+			Exception caught;
+			try { throw new InvalidOperationException(message + " wrapped"); } catch (Exception e) { caught = e; }
+			Assert.True(new VaultException("while testing").Handle(caught, "tester"));
+			rows = Db.Rows("GetErrors", "@ErrorMessage", SqlAccessor.DataTypes.VarChar, message + " wrapped");
+			Assert.Single(rows);
+			Assert.Equal(caught.StackTrace, rows[0]["StackTrace"]);
 		}
 
 		[Fact]
