@@ -14,8 +14,8 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit{
 	/// </summary>
 	public abstract class VaultAssociationBase : iMessageReporter{
 		/// <summary>
-		/// Cleared at the start of each Save, so the validators and success paths add their
-		/// placeholders without meeting keys from an earlier call.
+		/// Cleared at the start of each Save and Delete, so the validators and success paths add
+		/// their placeholders without meeting keys from an earlier call.
 		/// </summary>
 		protected VaultHashtable messageParams;
 		/// <summary>
@@ -222,6 +222,10 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit{
 
 			try
 			{
+				//Reset error
+				messageCode = "";
+				messageParams.Clear();
+
 				//make sure we have proper props set up
 				if(IsValidForDelete())
 				{
@@ -274,6 +278,10 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit{
 
 			try
 			{
+				//Reset error
+				messageCode = "";
+				messageParams.Clear();
+
 				//make sure we have proper props set up
 				if(IsValidForDelete())
 				{
@@ -567,8 +575,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit{
 			try
 			{
 				// Each of these checks writes the message fields and adds a key to messageParams
-				// when it fails. A repeated failure on one instance therefore tries to add the
-				// same key twice.
+				// when it fails; Save and Delete clear messageParams before they run.
 				if(firstId == 0)
 				{
 					messageNumber = Messages.InvalidData;

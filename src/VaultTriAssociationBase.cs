@@ -135,6 +135,10 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 
             try
             {
+                //Reset error
+                messageCode = "";
+                messageParams.Clear();
+
                 if (IsValidForDelete())
                 {
                     // This check comes after validation, so an object with missing ids never
@@ -189,6 +193,10 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 
             try
             {
+                //Reset error
+                messageCode = "";
+                messageParams.Clear();
+
                 if (IsValidForDelete())
                 {
                     if (SP_DELETENAME.Length == 0)
@@ -929,6 +937,15 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 
                     //Set message
                     messageText = String.Format("{0}/{1}/{2} Association record: {3} was created successfully.", FIRSTIDFIELD, SECONDIDFIELD, THIRDIDFIELD, associationId.ToString());
+
+                    //Set error Code
+                    messageCode = "Toolkit.VaultTriAssociationBase.SaveNew.AssociationInsertSuccessful";
+
+                    //Set Params
+                    messageParams.Add("#m#FirstIdField#m#", FIRSTIDFIELD);
+                    messageParams.Add("#m#SecondIdField#m#", SECONDIDFIELD);
+                    messageParams.Add("#m#ThirdIdField#m#", THIRDIDFIELD);
+                    messageParams.Add("#m#AssociationId#m#", associationId);
                 }
 
             }

@@ -109,6 +109,12 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit.Tests
 			role.Delete();
 			Assert.Equal(100, role.MessageNumber);
 			Assert.Equal("Please assign a valid RoleID property.", role.MessageText);
+			role.Delete();
+			Assert.Equal("Please assign a valid RoleID property.", role.MessageText);
+			SqlConnection noConnection = null;
+			SqlTransaction noTransaction = null;
+			role.Delete(ref noConnection, ref noTransaction);
+			Assert.Equal("Please assign a valid RoleID property.", role.MessageText);
 			Assert.Empty(Groups(103));
 		}
 
