@@ -283,7 +283,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 									
 
 				PROC_STEP = "Creating instances of objects";
-				ado = new SqlAccessor(); 
+				ado = new SqlAccessor(this.ConnectionStringKey); 
 				spParams = new ArrayList(); 
 
 
@@ -420,8 +420,8 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 									
 
 				PROC_STEP = "Loading Program Information By ID: " + programInformationId;
-				// The old name is kept. If it is still valid, Load() searches by that name and
-				// ignores the ID just given, so clear Name first to load by ID.
+				// The old name is cleared, because Load() searches by a valid name before the ID.
+				this.name = "";
 				this.programInformationId = programInformationId;
 				Load();
 			}

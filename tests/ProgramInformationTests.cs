@@ -31,6 +31,13 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit.Tests
 			byId.Load(saved.ProgramInformationId);
 			Assert.Equal(name, byId.Name);
 			Assert.Equal("Program Information loaded successfully.", byId.MessageText);
+
+			ProgramInformation other = Saved(name + ".other", "red");
+			byName.Load(other.ProgramInformationId);
+			Assert.Equal("red", byName.Value);
+
+			byName.ConnectionStringKey = "NoSuchConnection";
+			Assert.Throws<VaultException>(() => byName.Load(name));
 		}
 
 		[Fact]
