@@ -191,10 +191,9 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 					{
 						methodName =  "Checking for word match.";
 
-						// Each word is used as a regex pattern between word boundaries, so any
-						// regex characters in it act as pattern syntax.
+						// Each word is escaped and matched literally between word boundaries.
 						regex = new Regex
-							(@"\b" + sWord + @"\b", 
+							(@"\b" + Regex.Escape(sWord) + @"\b", 
 							 RegexOptions.IgnoreCase);
 						// Stops at the first match; the result only says whether some restricted
 						// word is present.
@@ -253,11 +252,11 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 						methodName =  "Checking for word match.";
 
 						regex = new Regex
-							(@"\b" + sWord + @"\b", 
+							(@"\b" + Regex.Escape(sWord) + @"\b", 
 							 RegexOptions.IgnoreCase);
 						// Each match is replaced by the lowercased list word in bold, not by the
-						// matched text.
-						tempInputString = regex.Replace(tempInputString,"<b>"+sWord.ToLower()+"</b>");
+						// matched text; a '$' in the word is doubled so it stays literal.
+						tempInputString = regex.Replace(tempInputString,"<b>"+sWord.ToLower().Replace("$", "$$")+"</b>");
 						
 					}
 				}

@@ -19,6 +19,8 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit.Tests
 			Assert.True(filter.Loaded);
 			Assert.Equal(2, filter.Count);
 			Assert.False(filter.CheckString("heckle and darning"));
+			filter.Add("h*ck");
+			Assert.False(filter.CheckString("tick ck"));
 		}
 
 		[Fact]
@@ -27,6 +29,8 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit.Tests
 			ObscenityFilter filter = new ObscenityFilter();
 			Assert.Equal("Oh <b>heck</b>, <b>darn</b> it", filter.CheckStringReturnHTML("Oh HECK, Darn it"));
 			Assert.Equal("", filter.CheckStringReturnHTML("all clean"));
+			filter.Add("h*ck");
+			Assert.Equal("what the <b>h*ck</b>", filter.CheckStringReturnHTML("what the h*ck"));
 			Assert.Equal("", new EmptyFilter().CheckStringReturnHTML("Oh heck"));
 		}
 
