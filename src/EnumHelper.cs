@@ -82,9 +82,9 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 		public static string DescriptionFromEnum(Enum value)
 		{
 			// GetField returns null for a value that is not a named member, such as combined
-			// flags, so the next line would throw.
+			// flags; such a value has no attributes and gives its ToString.
 			System.Reflection.FieldInfo fi = value.GetType().GetField(value.ToString());
-			DescriptionAttribute[] attributes = (DescriptionAttribute[])fi.GetCustomAttributes(typeof(DescriptionAttribute), false);
+			DescriptionAttribute[] attributes = (fi == null) ? null : (DescriptionAttribute[])fi.GetCustomAttributes(typeof(DescriptionAttribute), false);
 			if (attributes != null && attributes.Length > 0)
                 return attributes[0].Description;
 			else
