@@ -77,8 +77,11 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit.Tests
 				Assert.Empty(Groups(102));
 
 				trans = conn.BeginTransaction();
-				MemberGroup link = new MemberGroup(102, 2);
+				MemberGroup link = new MemberGroup(0, 2);
 				link.Save(ref c, ref trans);
+				link.MemberId = 102;
+				link.Save(ref c, ref trans);
+				Assert.Equal("MemberID/GroupID Association record: " + link.AssociationId + " was created successfully.", link.MessageText);
 				link.GroupId = 3;
 				link.Save(ref c, ref trans);
 				trans.Commit();
