@@ -206,7 +206,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
             // this one.
             errorID = 0;
             messageText = "";
-            messageNumber = 0;
+            messageNumber = Messages.Success;
             messageCode = "";
             messageParams.Clear();
 
@@ -219,7 +219,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
                 foreach (ProgramInformation sg in GetProgramInformationList(programCode)) 
                 {
                     // The first matching name wins; names are compared with case sensitivity.
-                    if (variableName == sg.Name) { progVarValue = sg.Value.ToString(); messageNumber = 0; progVarFound = true; break; }
+                    if (variableName == sg.Name) { progVarValue = sg.Value.ToString(); messageNumber = Messages.Success; progVarFound = true; break; }
                 }
 
                 // A missing variable returns an empty string and sets the message instead of

@@ -223,7 +223,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
                 // Loaded is stricter and treats anything not above zero as new.
                 if (programInformationId.Equals((int)0))
                 {
-                    this.messageNumber = 100;
+                    this.messageNumber = Messages.InvalidData;
                     this.messageText = "The ProgramInformationId must be set.";
                     this.messageCode = "Toolkit.ProgramInformation.IsValidProgramInformationId.ProgramInformationIdNotSpecified";
                     return false;
@@ -314,7 +314,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 				{
 					//Both the name and ID are missing, therefore the program information can not be loaded.
 					//set message
-					this.messageNumber	= 100; 
+					this.messageNumber	= Messages.InvalidData; 
 					this.messageText	= "A valid ProgramInformation Name or ID needs to be specified."; 
 					this.messageCode	= "Toolkit.ProgramInformation.Load.ProgramInformationIDNameNotSpecified";
 					return;
@@ -330,14 +330,14 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 					SetValues(reader);
 
 					//Set message
-					this.messageNumber	= 0; 
+					this.messageNumber	= Messages.Success; 
 					this.messageText	= "Program Information loaded successfully."; 
 					this.messageCode	= "Toolkit.ProgramInformation.Load.ProgramInformationLoadSuccessful";
 				}
 				else
 				{
 					//this means that the program information does not exist in this database.
-					this.messageNumber	= 1000; 
+					this.messageNumber	= Messages.OperationFailed; 
 					this.messageText	= "No records found"; 
 					this.messageCode	= "Toolkit.ProgramInformation.Load.ProgramInformationNotFound";
 				}
@@ -637,7 +637,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 					ado.RunSP(SP_SAVEEXISTINGNAME, ref spParams); 
 
 					//Set messages
-					this.messageNumber = 0; 
+					this.messageNumber = Messages.Success; 
 					this.messageText = "Program Information Record: " + name + " was updated successfully."; 
 					this.messageCode = "Toolkit.ProgramInformation.SaveExisting.ProgramInformationUpdateSuccessful";
 					// The "#m#...#m#" key is a placeholder token that lets the message text be
@@ -691,7 +691,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 					ado.RunSP(SP_SAVEEXISTINGNAME, ref spParams, ref conn, ref trans); 
 
 					//Set messages
-					this.messageNumber = 0; 
+					this.messageNumber = Messages.Success; 
 					this.messageText = "Program Information Record: " + name + " was updated successfully."; 
 					this.messageCode = "Toolkit.ProgramInformation.SaveExisting.ProgramInformationUpdateSuccessful";
 					this.messageParams.Add("#m#ProgramInformationName#m#", name);
@@ -743,7 +743,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 					programInformationId = ado.RunSPReturnNumber(SP_SAVENEWNAME, PROGRAMINFORMATIONIDPARAM, ref spParams); 
 
 					//Set our successful message
-					this.messageNumber = 0; 
+					this.messageNumber = Messages.Success; 
 					this.messageText = "Program Information Record: " + name + " was created successfully."; 
 					this.messageCode = "Toolkit.ProgramInformation.SaveNew.ProgramInformationInsertSuccessful";
 					this.messageParams.Add("#m#ProgramInformationName#m#", name);
@@ -795,7 +795,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 					programInformationId = ado.RunSPReturnNumber(SP_SAVENEWNAME, PROGRAMINFORMATIONIDPARAM, ref spParams, ref conn, ref trans); 
 
 					//Set our successful message
-					this.messageNumber = 0; 
+					this.messageNumber = Messages.Success; 
 					this.messageText = "Program Information Record: " + name + " was created successfully."; 
 					this.messageCode = "Toolkit.ProgramInformation.SaveNew.ProgramInformationInsertSuccessful";
 					this.messageParams.Add("#m#ProgramInformationName#m#", name);
@@ -981,7 +981,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 				//check to see if they set the name
 				if (name.Length == 0)
 				{
-					this.messageNumber = 100;
+					this.messageNumber = Messages.InvalidData;
 					this.messageText = "Name must have a value.";
 					this.messageCode = "Toolkit.ProgramInformation.IsValidName.NameNotSpecified";
 					return false;
@@ -991,7 +991,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 				//Check to see if name exceeds the maximum length
 				if (!SqlAccessor.IsValidVarChar(name, 50))
 				{
-					this.messageNumber = 100;
+					this.messageNumber = Messages.InvalidData;
 					this.messageText = "Name is too long.";
 					this.messageCode = "Toolkit.ProgramInformation.IsValidName.NameTooLong";
 					return false;
@@ -1032,7 +1032,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 				//check to see if they set the value
 				if (infoValue.Length == 0)
 				{
-					this.messageNumber = 100;
+					this.messageNumber = Messages.InvalidData;
 					this.messageText = "Please populate the Value Property.";
 					this.messageCode = "Toolkit.ProgramInformation.IsValidValue.ValueNotSpecified";
 					return false;
@@ -1042,7 +1042,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 				//Check to see if value exceeds the maximum length
 				if (!SqlAccessor.IsValidVarChar(infoValue, 255))
 				{
-					this.messageNumber = 100;
+					this.messageNumber = Messages.InvalidData;
 					this.messageText = "Value is too long.";
 					this.messageCode = "Toolkit.ProgramInformation.IsValidValue.ValueTooLong";
 					return false;
@@ -1081,7 +1081,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 				//check to see if they set the scope
 				if (scope.Length == 0)
 				{
-					this.messageNumber = 100;
+					this.messageNumber = Messages.InvalidData;
 					this.messageText = "Please populate the Scope Property.";
 					this.messageCode = "Toolkit.ProgramInformation.IsValidScope.ScopeNotSpecified";
 					return false;
@@ -1091,7 +1091,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 				//Check to see if scope exceeds the maximum length
 				if (!SqlAccessor.IsValidVarChar(scope, 50))
 				{
-					this.messageNumber = 100;
+					this.messageNumber = Messages.InvalidData;
 					this.messageText = "Scope is too long.";
 					this.messageCode = "Toolkit.ProgramInformation.IsValidScope.ScopeTooLong";
 					return false;
@@ -1133,7 +1133,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 				//Check to see if description exceeds the maximum length
 				if (!SqlAccessor.IsValidVarChar(description, 2000))
 				{
-					this.messageNumber = 100;
+					this.messageNumber = Messages.InvalidData;
 					this.messageText = "Description is too long.";
 					this.messageCode = "Toolkit.ProgramInformation.IsValidDescription.DescriptionTooLong";
 					return false;

@@ -148,11 +148,11 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 				messageCode = "";
 				messageParams.Clear();
 				action = "Verifying combination is valid.";
-				messageNumber = 0;
+				messageNumber = Messages.Success;
 				FilterCombination combination = filterCombinations.FindByName(name);
 				if (combination == null)
 				{
-					messageNumber = 100;
+					messageNumber = Messages.InvalidData;
 					messageText = string.Format("Name '{0}' is not valid.", name);
 					messageCode = "Toolkit.VaultFilter.GetProcedureParameters.NameNotValid";
 					messageParams.Add("#m#Name#m#", name);
@@ -180,7 +180,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 			{
 				messageCode = "";
 				messageParams.Clear();
-				messageNumber = 0;
+				messageNumber = Messages.Success;
 				//make sure this enumeration is defined
 				action = "Verifying combination is valid.";
 				// The match is exact: the current set of options must equal one registered
@@ -188,7 +188,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 				FilterCombination combination = filterCombinations.FindByOption(filter);
 				if (combination == null)
 				{
-					messageNumber = 100;
+					messageNumber = Messages.InvalidData;
 					messageText =  string.Format("Current filter value combination '{0}' is not a valid.", filter);
 					messageCode = "Toolkit.VaultFilter.GetProcedureParameters.CurrentFilterValueCombinationNotValid";
 					messageParams.Add("#m#Filter#m#", filter);
@@ -201,7 +201,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 				GetParameters(ref parameters, combination, true);
 				// messageNumber was reset above, so only a failure in GetParameters makes this
 				// return empty.
-				if (messageNumber != 0)
+				if (messageNumber != Messages.Success)
 				{
 					return "";
 				}
@@ -230,7 +230,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 				string name = VaultCollectionBase.FilterOptions.GetName(filterOptionsType, option);
 				if (name == null)
 				{
-					messageNumber = 100;
+					messageNumber = Messages.InvalidData;
 					messageText = string.Format("Specified option '{0}' is not valid.  Only single filters can be added at a time.", option);
 					messageCode = "Toolkit.VaultFilter.Add.SpecifiedOptionNotValid";
 					messageParams.Add("#m#Option#m#", option);
@@ -240,7 +240,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 				// so 6 is rejected. Zero also gives 0 and passes this check.
 				if (LargestOption(option) != option)
 				{
-					messageNumber = 100;
+					messageNumber = Messages.InvalidData;
 					messageText = "enumOption cannot be a combined filter value.";
 					messageCode = "Toolkit.VaultFilter.Add.EnumOptionFilterValueNotValid";
 					return;
@@ -270,7 +270,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 			
 				// Messages are set to success only here. The early returns above leave
 				// messageNumber at 100.
-				messageNumber = 0;
+				messageNumber = Messages.Success;
 			}
 			catch(Exception ex)
 			{
@@ -322,7 +322,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 
 				action = "Setting new filter option.";
 				filter = newFilter;
-				messageNumber = 0;
+				messageNumber = Messages.Success;
 				messageText = "specified filters removed successfully.";
 				messageCode = "Toolkit.VaultFilter.Remove.SpecifiedFilterRemoveSuccessful";
 			}
@@ -444,7 +444,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 					string optionName = VaultCollectionBase.FilterOptions.GetName(filterOptionsType, option);
 					if (optionName == null) //we should never get a filterValue we can't find
 					{
-						messageNumber = 100;
+						messageNumber = Messages.InvalidData;
 						messageText = string.Format("filter includes an undefined flag value '{0}'.", option);
 						messageCode = "Toolkit.VaultFilter.GetParameters.FilterFlagValueNotValid";
 						messageParams.Add("#m#NextOption#m#", option);
@@ -468,7 +468,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 					{
 						if (errOnNull)
 						{
-							messageNumber = 100;
+							messageNumber = Messages.InvalidData;
 							messageText = string.Format("Parameter '{0}' value not specified", optionName);
 							messageCode = "Toolkit.VaultFilter.GetParameters.ParameterValueNotSpecified";
 							messageParams.Add("#m#OptName#m#", optionName);
