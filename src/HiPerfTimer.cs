@@ -66,7 +66,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 			{
 				// Counter ticks divided by ticks per second gives seconds, e.g. 5,000,000 ticks at
 				// 10,000,000 per second is 0.5.
-				return (double)( stopTime - startTime) / (double) freq;
+				return (double)(stopTime - startTime) / freq;
 			}
 		}
 		

@@ -53,7 +53,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
                 if (resourceMessage == null)
                 {
                     methodName = "Validating if resource messsage is null";
-                    VaultException vex = new VaultException("A null message is returned from the resource file for the key:" + key.ToString());
+                    VaultException vex = new VaultException("A null message is returned from the resource file for the key:" + key);
                     throw new VaultException(vex,"",methodName);
                 }
                 #endregion
@@ -82,7 +82,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
                 if (resourceMessage.IndexOf("#mc#") >= 0 || resourceMessage.IndexOf("#m#") > 0) 
                 {
                     methodName = "replacing the parameters in the resource message string";
-                    VaultException vex = new VaultException("one or more parameters in the resource message are not replaced in the messsage string, " + resourceMessage.ToString());
+                    VaultException vex = new VaultException("one or more parameters in the resource message are not replaced in the messsage string, " + resourceMessage);
                     throw new VaultException(vex,"",methodName);
                 }
                 #endregion

@@ -221,7 +221,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
                 PROC_STEP = "Checking programInformationId";
                 // Zero is the unset default, so an ID of zero fails here and negative IDs pass.
                 // Loaded is stricter and treats anything not above zero as new.
-                if (programInformationId.Equals((int)0))
+                if (programInformationId.Equals(0))
                 {
                     this.messageNumber = Messages.InvalidData;
                     this.messageText = "The ProgramInformationId must be set.";

@@ -867,7 +867,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit{
 					associationId = accessor.RunSPReturnNumber(SP_SAVENEWNAME, ASSOCIATIONIDPARAMETER, ref parameters);
 
 					messageNumber = Messages.Success;
-					messageText=string.Format("{0}/{1} Association record: {2} was created successfully.", FIRSTIDFIELD, SECONDIDFIELD, associationId.ToString());
+					messageText=string.Format("{0}/{1} Association record: {2} was created successfully.", FIRSTIDFIELD, SECONDIDFIELD, associationId);
 					messageCode="Toolkit.VaultAssociationBase.SaveNew.AssociationInsertSuccessful";
 					// These keys fill the placeholders in the localized success message.
 					messageParams.Add("#m#FirstIdField#m#", FIRSTIDFIELD);
@@ -925,7 +925,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit{
 					associationId = accessor.RunSPReturnNumber(SP_SAVENEWNAME, ASSOCIATIONIDPARAMETER, ref parameters, ref conn, ref trans);
 
 					messageNumber = Messages.Success;
-					messageText=string.Format("{0}/{1} Association record: {2} was created successfully.", FIRSTIDFIELD, SECONDIDFIELD, associationId.ToString());
+					messageText=string.Format("{0}/{1} Association record: {2} was created successfully.", FIRSTIDFIELD, SECONDIDFIELD, associationId);
 					messageCode="Toolkit.VaultAssociationBase.SaveNew.AssociationInsertSuccessful";
 					messageParams.Add("#m#FirstIdField#m#", FIRSTIDFIELD);
 					messageParams.Add("#m#SecondIdField#m#",SECONDIDFIELD);

@@ -277,7 +277,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 				if (itemsPerPage == 0) 
 					return 0;
 				else
-					return (int) Math.Ceiling((double)Count/(double)itemsPerPage);
+					return (int) Math.Ceiling((double)Count/itemsPerPage);
 			}
 		}
 

@@ -30,7 +30,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 				// A null key throws ArgumentNullException, which is an ArgumentException, so the
 				// indexer here throws again instead.
 				base[key] = "#m#DuplicateKey#m#";
-				VaultException vaultEx = new VaultException("Adding Duplicate Key to MessageParams:" + ex.Message.ToString());
+				VaultException vaultEx = new VaultException("Adding Duplicate Key to MessageParams:" + ex.Message);
 				vaultEx.Handle(ex, "");
 			}
 		}

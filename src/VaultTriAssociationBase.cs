@@ -744,7 +744,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
                     messageNumber = Messages.Success;
 
                     //Set message
-                    messageText = String.Format("{0}/{1}/{2} Association record: {3} was updated successfully.", FIRSTIDFIELD, SECONDIDFIELD, THIRDIDFIELD, associationId.ToString());
+                    messageText = String.Format("{0}/{1}/{2} Association record: {3} was updated successfully.", FIRSTIDFIELD, SECONDIDFIELD, THIRDIDFIELD, associationId);
                     
                     //Set error Code
                     messageCode = "Toolkit.VaultTriAssociationBase.SaveExisting.AssociationUpdateSuccessful";
@@ -809,7 +809,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
                     messageNumber = Messages.Success;
 
                     //Set message
-                    messageText = String.Format("{0}/{1}/{2} Association record: {3} was updated successfully.", FIRSTIDFIELD, SECONDIDFIELD, THIRDIDFIELD, associationId.ToString());
+                    messageText = String.Format("{0}/{1}/{2} Association record: {3} was updated successfully.", FIRSTIDFIELD, SECONDIDFIELD, THIRDIDFIELD, associationId);
 
                     //Set error Code
                     messageCode = "Toolkit.VaultTriAssociationBase.SaveExisting.AssociationUpdateSuccessful";
@@ -873,7 +873,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
                     messageNumber = Messages.Success;
 
                     //Set message
-                    messageText = String.Format("{0}/{1}/{2} Association record: {3} was created successfully.", FIRSTIDFIELD, SECONDIDFIELD, THIRDIDFIELD, associationId.ToString());
+                    messageText = String.Format("{0}/{1}/{2} Association record: {3} was created successfully.", FIRSTIDFIELD, SECONDIDFIELD, THIRDIDFIELD, associationId);
 
                     //Set error Code
                     messageCode = "Toolkit.VaultTriAssociationBase.SaveNew.AssociationInsertSuccessful";
@@ -936,7 +936,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
                     messageNumber = Messages.Success;
 
                     //Set message
-                    messageText = String.Format("{0}/{1}/{2} Association record: {3} was created successfully.", FIRSTIDFIELD, SECONDIDFIELD, THIRDIDFIELD, associationId.ToString());
+                    messageText = String.Format("{0}/{1}/{2} Association record: {3} was created successfully.", FIRSTIDFIELD, SECONDIDFIELD, THIRDIDFIELD, associationId);
 
                     //Set error Code
                     messageCode = "Toolkit.VaultTriAssociationBase.SaveNew.AssociationInsertSuccessful";
