@@ -69,8 +69,6 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 
 		#endregion
 
-        private static DateTime expiration;
-
         private static string GetCacheKey(string segmentCode)
         {
             // The cache key depends on the program urn kept in session, so it is resolved from the
@@ -90,9 +88,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
         {
             try
             {
-               string programUrn = string.Empty;
-
-                programUrn = ProgramWebsiteManager.GetProgramUrnByUrl(System.Web.HttpContext.Current.Request.Url.DnsSafeHost.Replace(".", string.Empty));
+                string programUrn = ProgramWebsiteManager.GetProgramUrnByUrl(System.Web.HttpContext.Current.Request.Url.DnsSafeHost.Replace(".", string.Empty));
 
                 System.Web.HttpContext.Current.Session.Contents["CurrentProgramUrn"] = programUrn;
             }

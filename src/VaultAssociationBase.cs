@@ -429,17 +429,12 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit{
 		public virtual void Save(ref SqlConnection conn, ref SqlTransaction trans)
 		{
 			string task = "";
-			SqlAccessor accessor=null;
 
 			try
 			{
 				//Reset error
 				messageCode = "";
 				messageParams.Clear();
-
-				// This accessor is never used here, because SaveExisting and SaveNew each build
-				// their own.
-				accessor = new SqlAccessor(connectionStringKey);
 
 				//save existing
 				if (Loaded)

@@ -401,7 +401,6 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit{
 				// Several values are longer than their declared sizes allow, for example message
 				// plus AdditionalInfo against 1000 and a stack trace against 2000. Whether the
 				// accessor truncates these is not decided here.
-				parameters.Clear();
                 parameters.Add(new SqlAccessor.Parameter("@ErrorDate", SqlAccessor.DataTypes.DateTime, SqlAccessor.ParamDirections.Input, this.exceptionDate, 2));
 				parameters.Add(new SqlAccessor.Parameter("@LogonUser", SqlAccessor.DataTypes.VarChar, SqlAccessor.ParamDirections.Input, this.logonUser, 24));
 				parameters.Add(new SqlAccessor.Parameter("@Source", SqlAccessor.DataTypes.VarChar, SqlAccessor.ParamDirections.Input, detail.Source, 256));
@@ -530,8 +529,6 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit{
 		/// </summary>
 		private void PopulateProperties(Exception oe, string currentUser, string action, bool displayToClient)
 		{
-			SqlException sqlEx;
-
 			try
 			{
 				exceptionType = DetermineExceptionType(oe);
@@ -554,8 +551,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit{
 					case ExceptionTypes.MSSqlServer:
 						// This cast is valid because MSSqlServer is only chosen for the type name
 						// "SqlException".
-						sqlEx = (SqlException)oe;
-						PopulatePropertiesSqlException(sqlEx);
+						PopulatePropertiesSqlException((SqlException)oe);
 						break;
 				}
 			}

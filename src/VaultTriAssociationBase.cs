@@ -352,15 +352,12 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
         public virtual void Save(ref SqlConnection conn, ref SqlTransaction trans)
         {
             string methodStep = "";
-            SqlAccessor accessor = null;
 
             try
             {
                 //Reset error
                 messageCode = "";
                 messageParams.Clear();
-
-                accessor = new SqlAccessor(connectionStringKey);
 
                 if (Loaded)
                 {
