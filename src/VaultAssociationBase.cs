@@ -80,7 +80,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit{
 
 		/// <summary>
 		/// Name of the field parameter in the save existing, save new, and delete
-		/// stored procedures that corresponds to the child ID table.
+		/// stored procedures that corresponds to the parent ID table.
 		/// </summary>
 		protected abstract string FIRSTIDPARAM
 		{
@@ -89,7 +89,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit{
 
 		/// <summary>
 		/// Name of the field parameter in the save existing, save new, and delete
-		/// stored procedures that corresponds to the parent ID table.
+		/// stored procedures that corresponds to the child ID table.
 		/// </summary>
 		protected abstract string SECONDIDPARAM
 		{
