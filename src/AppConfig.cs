@@ -212,10 +212,10 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
             {
                 string progVarValue = "";
 
-                foreach (ProgramInformation sg in GetProgramInformationList(programCode)) 
+                foreach (ProgramInformation programInformation in GetProgramInformationList(programCode)) 
                 {
                     // The first matching name wins; names are compared with case sensitivity.
-                    if (variableName == sg.Name) { progVarValue = sg.Value.ToString(); messageNumber = Messages.Success; progVarFound = true; break; }
+                    if (variableName == programInformation.Name) { progVarValue = programInformation.Value.ToString(); messageNumber = Messages.Success; progVarFound = true; break; }
                 }
 
                 // A missing variable returns an empty string and sets the message instead of

@@ -555,9 +555,9 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit{
 						break;
 				}
 			}
-			catch(Exception oer)
+			catch(Exception ex)
 			{
-				throw(oer);
+				throw(ex);
 			}
 		}//end PopulateProperties
 
@@ -584,9 +584,9 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit{
 
 				//this info will be appended to the exception message field when handled.
 			}
-			catch(Exception oer)
+			catch(Exception ex)
 			{
-				throw(oer);
+				throw(ex);
 			}
 		}//end PopulatePropertiesSqlException
 		

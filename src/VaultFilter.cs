@@ -356,7 +356,7 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 		/// </summary>
 		public override string ToString()
 		{
-			string error = "";
+			string result = "";
 			try
 			{
 				// This short cut relies on the filter-is-zero rule meaning no entries. It also
@@ -366,30 +366,30 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 
 				// The keys are copied before lookup. Hashtable order is not defined, so the order
 				// of pairs in the output is not stable.
-				ArrayList key = new ArrayList(filters.Keys);
-				for (int i = 0; i < key.Count; i++)
+				ArrayList keys = new ArrayList(filters.Keys);
+				for (int i = 0; i < keys.Count; i++)
 				{
-					int k = (int)key[i];
+					int k = (int)keys[i];
 					object o = filters[k];
 					string filterName = VaultCollectionBase.FilterOptions.GetName(filterOptionsType, k);
-					error += filterName + "=" + o + ", ";
+					result += filterName + "=" + o + ", ";
 				}
-				if (error.Length > 2)
-					error = error.Substring(0, error.Length - 2);
+				if (result.Length > 2)
+					result = result.Substring(0, result.Length - 2);
 			}
 			catch 
 			{ 
 				try
 				{
 					// If formatting fails, this falls back to the raw bit sum.
-					error = Options.ToString();
+					result = Options.ToString();
 				}
 				catch
 				{
-					error = "<Unknown>";
+					result = "<Unknown>";
 				}
 			}
-			return error;
+			return result;
 		}
 		#endregion
 
@@ -405,13 +405,13 @@ namespace Obvifen.PRIVAVEX.Vault.Toolkit
 			string action = "";
 			try
 			{
-				int tmp = 1;
+				int bit = 1;
 				action = string.Format("Finding largest bit value contained in '{0}'.", options);
-				while (tmp <= options)
+				while (bit <= options)
 				{
-					tmp *= 2;
+					bit *= 2;
 				}
-				return tmp/2;
+				return bit/2;
 			}
 			catch(Exception ex)
 			{
